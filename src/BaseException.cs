@@ -3,9 +3,7 @@ using System.Runtime.Serialization;
 
 namespace Intel.DAL.Common.BaseException
 {
-    /// <summary>
-    /// This exception class is the base class for the library's exceptions.
-    /// </summary>
+    /// <summary>This exception class is the base class for the library's exceptions.</summary>
     [Serializable] public class ItpIIBaseException : Exception
     {
         public ItpIIBaseException(string strMsg) : base(strMsg) { }

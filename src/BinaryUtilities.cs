@@ -1,8 +1,6 @@
 namespace Intel.DAL.Common.BinaryUtilities
 {
-    /// <summary>
-    /// A value of a fixed number of bits.
-    /// </summary>
+    /// <summary>A value of a fixed number of bits.</summary>
     public class BitData
     {
         public BitData(int nBitCount, ulong ulValue) { BitCount = nBitCount; Value = ulValue; }

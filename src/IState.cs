@@ -3,9 +3,7 @@ using Intel.DAL.Common.BinaryUtilities;
 
 namespace Intel.DAL.Common.IState
 {
-    /// <summary>
-    /// One node of a state tree: a group, or a register with its value.
-    /// </summary>
+    /// <summary>One node of a state tree: a group, or a register with its value.</summary>
     public interface IStateNav
     {
         string Name { get; }
