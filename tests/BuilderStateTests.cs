@@ -19,7 +19,7 @@ namespace Intel.DAL.Builders.Tests
 
         public BuilderStateTests() { m_bs = new BuilderState(m_navRoot); }
 
-        private static TargetStateNode Core(string strName, ulong ulValue) => new TargetStateNode(strName, new TargetStateNode("eax", new BitData(8, ulValue)), new TargetStateNode("flags", new BitData(5, ulValue + 1)) { IsVisible = false });
+        private static TargetStateNode Core(string strName, ulong ulValue) => new TargetStateNode(strName, new TargetStateNode("eax", new BitData(5, ulValue)), new TargetStateNode("flags", new BitData(8, ulValue + 1)) { IsVisible = false });
 
         private ITargetStateNav Core(int nIndex) => (ITargetStateNav)m_navRoot.Children.ElementAt(nIndex);
 
@@ -29,7 +29,7 @@ namespace Intel.DAL.Builders.Tests
         public void ReadTakesTheTargetsValueOnceThenTheCachedOne()
         {
             m_bs.Read("core0.eax");
-            ((ITargetStateNav)Core(0).Children.First()).Write(new BitData(8, 9));
+            ((ITargetStateNav)Core(0).Children.First()).Write(new BitData(5, 9));
             m_bs.Read("*.eax", "core0.eax");
             m_bs.Read(Core(1), "eax");
             Assert.Equal("0x01 0x01 0x03 0x01 0x03", Results());
@@ -38,12 +38,12 @@ namespace Intel.DAL.Builders.Tests
         [Fact]
         public void WriteReachesTheTargetOnlyOnFlush()
         {
-            m_bs.Write("core0.eax", new BitData(8, 7));
-            m_bs.Write(Core(1), "eax", new BitData(8, 8));
+            m_bs.Write("core0.eax", new BitData(5, 7));
+            m_bs.Write(Core(1), "eax", new BitData(5, 8));
             m_bs.QueryTargetState("*.eax");
             m_bs.FlushWrite("*.eax");
             m_bs.QueryTargetState("*.eax");
-            var navOther = new TargetStateNode("other", new TargetStateNode("flags", new BitData(5, 9)), new TargetStateNode("eax", new BitData(8, 5)));
+            var navOther = new TargetStateNode("other", new TargetStateNode("flags", new BitData(8, 9)), new TargetStateNode("eax", new BitData(5, 5)));
             m_bs.Write("core0", navOther);
             m_bs.Write(Core(1), "", navOther);
             m_bs.Read("*.eax");
@@ -56,7 +56,7 @@ namespace Intel.DAL.Builders.Tests
             m_bs.Cache("core0.eax");
             m_bs.AssertCacheInitialized("core0.eax");
             Assert.Contains("eax", Assert.Throws<StateOperationException>(() => m_bs.AssertCacheWritten("core0.eax")).Message);
-            m_bs.Write("core0.eax", new BitData(8, 7));
+            m_bs.Write("core0.eax", new BitData(5, 7));
             m_bs.AssertCacheWritten("core0.eax");
             m_bs.FlushWrite("core0.eax");
             Assert.Throws<StateOperationException>(() => m_bs.AssertCacheWritten("core0.eax"));
@@ -87,7 +87,7 @@ namespace Intel.DAL.Builders.Tests
         [Fact]
         public void NextGenerationGivesEachNavAndVisibleNameOnce()
         {
-            var navShared = new TargetStateNode("ecx", new BitData(8, 1));
+            var navShared = new TargetStateNode("ecx", new BitData(5, 1));
             m_bs.GetNextGenUniqueNavs(new TargetStateNode("top", new TargetStateNode("a", navShared), new TargetStateNode("b", navShared)), "*");
             m_bs.GetNextGenUniqueNavs("*");
             m_bs.AddContextType(EContextType.Hidden);
@@ -110,7 +110,7 @@ namespace Intel.DAL.Builders.Tests
         {
             m_bs.GetDecoratedTree("core0");
             m_bs.SetDecorationType(EDecorationType.Value);
-            m_bs.Write("core0.eax", new BitData(8, 7));
+            m_bs.Write("core0.eax", new BitData(5, 7));
             m_bs.GetDecoratedTree(m_navRoot, "");
             Assert.Equal("core0\n  eax\n root\n  core0\n    eax = 0x07\n  core1\n    eax = 0x03\n", Results());
         }
