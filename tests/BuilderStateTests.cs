@@ -74,7 +74,7 @@ namespace Intel.DAL.Builders.Tests
             m_bs.PushAndSetContextType(EContextType.Hidden);
             Next();
             m_bs.PushContextType();
-            m_bs.RemoveContextType(EContextType.Hidden);
+            m_bs.RemoveContextType(EContextType.Visible | EContextType.Hidden);
             Next();
             m_bs.PopContextType();
             m_bs.PopContextType();
